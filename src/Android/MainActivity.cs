@@ -5,18 +5,14 @@ using Android;
 using Android.App;
 using Android.Content;
 using Android.Content.PM;
-using Android.Graphics;
 using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using static Android.Views.View;
 using Plugin.CurrentActivity;
-using Android.Util;
 using AndroidX.Core.Content;
 
 using static Android.OS.Build;
-using Android.Hardware;
 using com.zenrerio.app.Helper;
 using Com.Alipay.Sdk.App;
 

@@ -13,11 +13,12 @@ using Android.Content.PM;
 using AndroidX.Core.Content;
 using Android.Net;
 using Android.OS;
-using AndroidX.Core.App;
 
 using com.zenrerio.app.Data;
 using Android.Widget;
 using Java.Net;
+
+[assembly: Dependency(typeof(com.zenrerio.app.Droid.Interface.Ali))]
 
 
 namespace com.zenrerio.app.Droid.Interface

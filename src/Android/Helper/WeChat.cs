@@ -4,10 +4,7 @@ using Android.Content.PM;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
-using com.zenrerio.app.WeChat.Application;
-using com.zenrerio.app.WeChat.Helper;
 using com.zenrerio.app.Helper;
-using com.zenrerio.app.WeChat.Interface;
 using Xamarin.Forms;
 
 using Plugin.CurrentActivity;
@@ -17,7 +14,8 @@ using Android.App;
 using wxapi.Droid;
 using com.zenrerio.app.Interface;
 
-using com.zenrerio.app.WeChat.wxapi.Droid;
+[assembly: Dependency(typeof(com.zenrerio.app.Droid.Interface.WeChat))]
+
 
 namespace com.zenrerio.app.Droid.Interface
 {

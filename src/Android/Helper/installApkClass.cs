@@ -9,7 +9,6 @@ using AndroidX.Core.Content;
 using Android.Net;
 
 using com.zenrerio.app.Droid;
-using AndroidX.Core.App;
 
 using com.zenrerio.app.Data;
 using Android.Widget;
@@ -23,6 +22,8 @@ using Xamarin.Forms;
 using com.zenrerio.app.Droid.Interface;
 
 using com.zenrerio.app.Interface;
+
+[assembly: Dependency(typeof(installApkClass))]
 
 namespace com.zenrerio.app.Droid.Interface
 {
@@ -45,6 +46,7 @@ namespace com.zenrerio.app.Droid.Interface
 
 
 
+            MainActivity.lbAboutclick -= new MainActivity.Requesteventhander(CheckDeleage);
             MainActivity.lbAboutclick += new MainActivity.Requesteventhander(CheckDeleage);
         }
 

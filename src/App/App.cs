@@ -1,0 +1,6 @@
+namespace com.zenrerio.app
+{
+    public class App : Xamarin.Forms.Application
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace com.zenrerio.app.Data
+{
+    public class UpdateInfo
+    {
+        public string DownloadAddress { get; set; }
+        public string AppUpdateFilePath { get; set; }
+        public string AppUpdateFileName { get; set; }
+    }
+}

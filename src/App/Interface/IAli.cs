@@ -1,0 +1,7 @@
+namespace com.zenrerio.app.Interface
+{
+    public interface IAli
+    {
+        void AliPay(string orderInfo);
+    }
+}
