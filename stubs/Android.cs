@@ -24,12 +24,17 @@ namespace Android
         public static bool InstallsAllowed;
         public static readonly List<Intent> Opened = new List<Intent>();
         public static readonly List<string> Toasts = new List<string>();
-        public static readonly List<Activity> Running = new List<Activity>();
 
         // The launcher: starts the activity that the app marks MainLauncher.
         public static void Launch(Assembly app)
         {
-            Start(new Intent(null, app.GetTypes().Single(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true)));
+            Start(new Intent(null, ActivityOf(app, a => a.MainLauncher)));
+        }
+
+        // The app's activity class whose [Activity] matches, as the system resolves a component.
+        internal static System.Type ActivityOf(Assembly app, Func<ActivityAttribute, bool> match)
+        {
+            return app.GetTypes().Single(t => t.GetCustomAttribute<ActivityAttribute>() is ActivityAttribute a && match(a));
         }
 
         internal static void Start(Intent intent)
@@ -41,9 +46,7 @@ namespace Android
                 return;
             }
             Console.WriteLine("activity: " + intent.Component.Name);
-            var activity = (Activity)Activator.CreateInstance(intent.Component);
-            lock (Running) Running.Add(activity);
-            activity.Create(intent);
+            ((Activity)Activator.CreateInstance(intent.Component)).Create(intent);
         }
 
         // The user answers a dialog later, on another thread.
@@ -104,11 +107,7 @@ namespace Android.App
 
         public bool RequestWindowFeature(WindowFeatures featureId) => true;
 
-        public void Finish()
-        {
-            Console.WriteLine("finish: " + GetType().Name);
-            lock (Phone.Running) Phone.Running.Remove(this);
-        }
+        public void Finish() => Console.WriteLine("finish: " + GetType().Name);
 
         // The permission dialog: what the user allows is granted (the storage group together), then reported.
         public void RequestPermissions(string[] permissions, int requestCode)

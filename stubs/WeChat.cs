@@ -1,8 +1,7 @@
 // Stand-in for the WeChat SDK binding, a billing service: a complete PayReq is answered as on a phone, by starting
 // the app's <package>.wxapi.WXPayEntryActivity with the answer, unpaid (ErrUserCancel) unless a test has set Paid.
 using System.Linq;
-using System.Reflection;
-using Android.App;
+using Android;
 using Android.Content;
 using Com.Tencent.MM.Sdk.Modelbase;
 using Com.Tencent.MM.Sdk.Modelpay;
@@ -78,7 +77,7 @@ namespace Com.Tencent.MM.Sdk.Openapi
             if (!registered || new[] { pay.AppId, pay.PartnerId, pay.PrepayId, pay.PackageValue, pay.NonceStr, pay.TimeStamp, pay.Sign }.Any(string.IsNullOrEmpty))
                 return false;
             string name = context.PackageName + ".wxapi.WXPayEntryActivity";
-            var entry = context.GetType().Assembly.GetTypes().Single(t => t.GetCustomAttribute<ActivityAttribute>()?.Name == name);
+            var entry = Phone.ActivityOf(context.GetType().Assembly, a => a.Name == name);
             int answer = WXAPIFactory.Paid ? BaseResp.ErrCode.ErrOk : BaseResp.ErrCode.ErrUserCancel;
             context.StartActivity(new Intent(context, entry).PutExtra(Answer, answer.ToString()));
             return true;
