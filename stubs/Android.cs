@@ -22,6 +22,7 @@ namespace Android
         public static readonly HashSet<string> Granted = new HashSet<string>();
         public static bool UserAllows = true;
         public static bool InstallsAllowed;
+        public static bool Online = true;
         public static readonly List<Intent> Opened = new List<Intent>();
         public static readonly List<string> Toasts = new List<string>();
 

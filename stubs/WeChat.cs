@@ -1,5 +1,6 @@
 // Stand-in for the WeChat SDK binding, a billing service: a complete PayReq is answered as on a phone, by starting
-// the app's <package>.wxapi.WXPayEntryActivity with the answer, unpaid (ErrUserCancel) unless a test has set Paid.
+// the app's <package>.wxapi.WXPayEntryActivity with the answer: ErrSentFailed when the phone is offline, else unpaid
+// (ErrUserCancel) unless a test has set Paid.
 using System.Linq;
 using Android;
 using Android.Content;
@@ -78,7 +79,7 @@ namespace Com.Tencent.MM.Sdk.Openapi
                 return false;
             string name = context.PackageName + ".wxapi.WXPayEntryActivity";
             var entry = Phone.ActivityOf(context.GetType().Assembly, a => a.Name == name);
-            int answer = WXAPIFactory.Paid ? BaseResp.ErrCode.ErrOk : BaseResp.ErrCode.ErrUserCancel;
+            int answer = !Phone.Online ? BaseResp.ErrCode.ErrSentFailed : WXAPIFactory.Paid ? BaseResp.ErrCode.ErrOk : BaseResp.ErrCode.ErrUserCancel;
             context.StartActivity(new Intent(context, entry).PutExtra(Answer, answer.ToString()));
             return true;
         }

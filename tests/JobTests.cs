@@ -32,6 +32,7 @@ namespace com.zenrerio.app.Tests
             Phone.Granted.Clear();
             Phone.UserAllows = true;
             Phone.InstallsAllowed = false;
+            Phone.Online = true;
             Phone.Opened.Clear();
             Build.VERSION.SdkInt = (BuildVersionCodes)34;
             PayTask.Paid = WXAPIFactory.Paid = false;
@@ -99,7 +100,7 @@ namespace com.zenrerio.app.Tests
             var installer = DependencyService.Get<IinstallApkClass>();
             Phone.UserAllows = false;
             installer.start(am, update);
-            Thread.Sleep(300);
+            Assert.Equal("Cancel 当前设备未允许安装未知来源应用无法升级，请到应用权限管理手动开启权限", Said());
             Phone.UserAllows = true;
             installer.start(am, update);
             Until(() => Phone.Opened.Count > 0);
@@ -153,10 +154,14 @@ namespace com.zenrerio.app.Tests
             MainActivity.RequestPermission("Camera", am);
             Assert.Equal("Completion", said.Single().kind);
             said.Clear();
+            MainActivity.RequestPermission("ReadPhoneState", am);
+            Assert.Equal("Completion ", Said());
 
             Phone.UserAllows = false;
             MainActivity.RequestPermission("WriteExternalStorage", am);
             Assert.Equal("Cancel 当前设备存储权限已被禁止无法升级，请到应用权限管理手动开启权限", Said());
+            MainActivity.RequestPermission("RequestInstallPackages", am);
+            Assert.Equal("Cancel 当前权限已被禁止，请到应用权限管理手动开启权限", Said());
         }
 
         [Fact]
@@ -169,6 +174,10 @@ namespace com.zenrerio.app.Tests
             ali.AliPay("");
             Assert.Equal("Cancel 取消支付", Said());
             Assert.Equal("支付失败", Phone.Toasts.Last());
+            Phone.Online = false;
+            ali.AliPay("app_id=2021000000000000&biz_content={}");
+            Assert.Equal("Cancel 支付失败", Said());
+            Phone.Online = true;
             PayTask.Paid = true;
             ali.AliPay("app_id=2021000000000000&biz_content={}");
             Assert.Equal("Completion 支付成功", Said());
@@ -184,6 +193,14 @@ namespace com.zenrerio.app.Tests
             var wechat = DependencyService.Get<IWeChat>();
             wechat.WXPay(item);
             Assert.Equal("Cancel 取消支付", Said());
+            Phone.Online = false;
+            wechat.WXPay(item);
+            Assert.Equal("Cancel 支付失败", Said());
+            Phone.Online = true;
+            item.prepay_id = "";
+            wechat.WXPay(item);
+            Assert.Equal("Cancel 支付失败", Said());
+            item.prepay_id = "wx20261210000000";
             WXAPIFactory.Paid = true;
             wechat.WXPay(item);
             Assert.Equal("Completion 充值", Said());

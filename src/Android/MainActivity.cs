@@ -89,6 +89,16 @@ namespace com.zenrerio.app.Droid
              });
 
             }
+            else
+            {
+                Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
+                {
+                    Toast.MakeText(Xamarin.Forms.Forms.Context, "支付失败", ToastLength.Short).Show();
+                    AliInfo.am_支付结果.OnCancel("", "支付失败");
+
+                });
+
+            }
 
 
 
@@ -155,15 +165,16 @@ namespace com.zenrerio.app.Droid
                     {
                         am.OnCancel(null, "当前设备存储权限已被禁止无法升级，请到应用权限管理手动开启权限");
                     }
+                    else
+                    {
+                        am.OnCancel(null, "当前权限已被禁止，请到应用权限管理手动开启权限");
+                    }
 
                 }
                 else
                 {
                     //拿到权限，实现业务功能 
-                    if (permissions[0].Contains("android.permission.WRITE_EXTERNAL_STORAGE"))
-                    {
-                        am.OnCompletion(null, "");
-                    }
+                    am.OnCompletion(null, "");
 
                 }
             }
@@ -216,6 +227,10 @@ namespace com.zenrerio.app.Droid
             {
                 lbAbout_Click("");
 
+            }
+            else if (requestCode == (10086))
+            {
+                lbAbout_Click("当前设备未允许安装未知来源应用无法升级，请到应用权限管理手动开启权限");
             }
         }
 

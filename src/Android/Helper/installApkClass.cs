@@ -55,7 +55,11 @@ namespace com.zenrerio.app.Droid.Interface
 
         public void CheckDeleage(string Data)
         {
-
+            if (Data != "")
+            {
+                am_下载.OnCancel(null, Data);
+                return;
+            }
 
 
 

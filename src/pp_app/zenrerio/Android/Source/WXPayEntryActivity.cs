@@ -57,8 +57,12 @@ namespace wxapi.Droid
 					break;
 				case BaseResp.ErrCode.ErrCommon:      // 一般错误
 				case BaseResp.ErrCode.ErrSentFailed:  // 发送失败
-					break;
 				default:
+					Device.BeginInvokeOnMainThread(() => {
+						Toast.MakeText(BaseContext, "支付失败", ToastLength.Short).Show();
+					});
+					WxInfo.am_支付结果.OnCancel(null, "支付失败");
+					this.Finish();
 					break;
 			}
 		}
@@ -78,6 +82,10 @@ namespace wxapi.Droid
 			request.TimeStamp = req.timeStamp;
 			request.Sign = "md5";
 			bool result = wxApi.SendReq(request);
+			if (!result)
+			{
+				WxInfo.am_支付结果.OnCancel(null, "支付失败");
+			}
 
 		}
 	}
