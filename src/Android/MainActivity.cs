@@ -115,16 +115,16 @@ namespace com.zenrerio.app.Droid
         public static AsyncMsg am;
 
 
-        public delegate void Requesteventhander(string Message);
+        public delegate void RequestEventHandler(string Message);
 
 
 
-        public static event Requesteventhander lbAboutclick;
-        public static void lbAbout_Click(string Message)
+        public static event RequestEventHandler InstallPermissionResult;
+        public static void OnInstallPermissionResult(string Message)
         {
-            if (lbAboutclick != null)
+            if (InstallPermissionResult != null)
             {
-                lbAboutclick(Message);
+                InstallPermissionResult(Message);
             }
 
 
@@ -225,12 +225,12 @@ namespace com.zenrerio.app.Droid
         {
             if ((int)resultCode == -1 && requestCode == (10086))
             {
-                lbAbout_Click("");
+                OnInstallPermissionResult("");
 
             }
             else if (requestCode == (10086))
             {
-                lbAbout_Click("当前设备未允许安装未知来源应用无法升级，请到应用权限管理手动开启权限");
+                OnInstallPermissionResult("当前设备未允许安装未知来源应用无法升级，请到应用权限管理手动开启权限");
             }
         }
 

@@ -13,10 +13,10 @@ namespace com.zenrerio.app
         {
             base.OnCreate(savedInstanceState);
 
-            DelayedNaviagition();
+            DelayedNavigation();
         }
 
-        void DelayedNaviagition()
+        void DelayedNavigation()
         {
             Intent intent = new Intent(this, typeof(MainActivity));
             StartActivity(intent);

@@ -35,7 +35,7 @@ namespace com.zenrerio.app.Droid.Interface
         public void start(AsyncMsg am, UpdateInfo update)
         {
 
-            updatel = update;
+            updateInfo = update;
 
             this.am_下载 = am;
 
@@ -46,14 +46,14 @@ namespace com.zenrerio.app.Droid.Interface
 
 
 
-            MainActivity.lbAboutclick -= new MainActivity.Requesteventhander(CheckDeleage);
-            MainActivity.lbAboutclick += new MainActivity.Requesteventhander(CheckDeleage);
+            MainActivity.InstallPermissionResult -= new MainActivity.RequestEventHandler(MainActivity_InstallPermissionResult);
+            MainActivity.InstallPermissionResult += new MainActivity.RequestEventHandler(MainActivity_InstallPermissionResult);
         }
 
 
 
 
-        public void CheckDeleage(string Data)
+        public void MainActivity_InstallPermissionResult(string Data)
         {
             if (Data != "")
             {
@@ -64,7 +64,7 @@ namespace com.zenrerio.app.Droid.Interface
 
 
 
-            start(this.am_下载, updatel);
+            start(this.am_下载, updateInfo);
 
 
 
@@ -131,14 +131,14 @@ namespace com.zenrerio.app.Droid.Interface
 
             int fileCount = 0;
 
-            int fileLenth = 0;
+            int fileLength = 0;
 
-            string filePath = updatel.AppUpdateFilePath;
-
-
+            string filePath = updateInfo.AppUpdateFilePath;
 
 
-            URL url = new URL(updatel.DownloadAddress);
+
+
+            URL url = new URL(updateInfo.DownloadAddress);
 
             HttpURLConnection conn = null;
 
@@ -182,9 +182,9 @@ namespace com.zenrerio.app.Droid.Interface
                 return;
 
             }
-            fileLenth = conn.ContentLength;
+            fileLength = conn.ContentLength;
 
-            if (fileLenth <= 0)
+            if (fileLength <= 0)
             {
                 am_下载.OnCancel(null, "下载安装包失败，安装包文件大小异常!");
                 return;
@@ -210,12 +210,12 @@ namespace com.zenrerio.app.Droid.Interface
             }
             else
             {
-                if (System.IO.File.Exists(updatel.AppUpdateFileName))
+                if (System.IO.File.Exists(updateInfo.AppUpdateFileName))
                 {
 
                     try
                     {
-                        System.IO.File.Delete(updatel.AppUpdateFileName);
+                        System.IO.File.Delete(updateInfo.AppUpdateFileName);
 
                     }
                     catch (Exception ex)
@@ -228,7 +228,7 @@ namespace com.zenrerio.app.Droid.Interface
 
             }
 
-            using (var fileOutputStream = new System.IO.FileStream(updatel.AppUpdateFileName, System.IO.FileMode.Create))
+            using (var fileOutputStream = new System.IO.FileStream(updateInfo.AppUpdateFileName, System.IO.FileMode.Create))
             {
                 int byteCount;
                 byte[] buffer = new byte[512];
@@ -262,7 +262,7 @@ namespace com.zenrerio.app.Droid.Interface
                         if (max <= 0)
                         {
 
-                            float pass = Convert.ToSingle(fileCount) / Convert.ToSingle(fileLenth);
+                            float pass = Convert.ToSingle(fileCount) / Convert.ToSingle(fileLength);
                             am_下载.OnCompletion(pass);
                             max = 100;
                         }
@@ -272,7 +272,7 @@ namespace com.zenrerio.app.Droid.Interface
 
             }
 
-            bool aa = installApk(updatel.AppUpdateFileName);
+            bool aa = installApk(updateInfo.AppUpdateFileName);
             if (aa == false)
             {
                 am_下载.OnCancel(null, "打开安装文件失败!");
@@ -287,10 +287,10 @@ namespace com.zenrerio.app.Droid.Interface
 
         void Am_权限_Completion(object tag, string e)
         {
-            start(this.am_下载, updatel);
+            start(this.am_下载, updateInfo);
         }
 
-        UpdateInfo updatel;
+        UpdateInfo updateInfo;
 
         [Android.Runtime.Preserve]
         bool installApk(string filePath)
