@@ -208,7 +208,7 @@ namespace Android.OS
 {
     public class Bundle { }
 
-    public enum BuildVersionCodes { }
+    public enum BuildVersionCodes { N = 24, O = 26 }
 
     public static class Build
     {

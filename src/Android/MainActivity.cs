@@ -140,8 +140,6 @@ namespace com.zenrerio.app.Droid
 
             CrossCurrentActivity.Current.Init(this, savedInstanceState);
 
-            CrossCurrentActivity.Current.Init(this, savedInstanceState);
-
             Xamarin.Essentials.Platform.Init(this, savedInstanceState);
             global::Xamarin.Forms.Forms.Init(this, savedInstanceState);
 
@@ -223,12 +221,12 @@ namespace com.zenrerio.app.Droid
 
         protected override void OnActivityResult(int requestCode, [GeneratedEnum] Android.App.Result resultCode, Intent data)
         {
-            if ((int)resultCode == -1 && requestCode == (10086))
+            if (resultCode == Result.Ok && requestCode == 10086)
             {
                 OnInstallPermissionResult("");
 
             }
-            else if (requestCode == (10086))
+            else if (requestCode == 10086)
             {
                 OnInstallPermissionResult("当前设备未允许安装未知来源应用无法升级，请到应用权限管理手动开启权限");
             }

@@ -71,7 +71,7 @@ namespace com.zenrerio.app.Droid.Interface
         }
         public void checkIsAndroidO()
         {
-            if ((int)Build.VERSION.SdkInt >= 26)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
             {
                 var isPermited = MainActivity.PA.PackageManager.CanRequestPackageInstalls();
                 if (isPermited)
@@ -86,7 +86,7 @@ namespace com.zenrerio.app.Droid.Interface
                     var uri = Android.Net.Uri.Parse("package:" + MainActivity.PA.PackageName);
                     Intent intent = new Intent(Android.Provider.Settings.ActionManageUnknownAppSources, uri);
                     //开启允许安装未知来源应用的界面,10086  
-                    MainActivity.PA.StartActivityForResult(intent, (10086));
+                    MainActivity.PA.StartActivityForResult(intent, 10086);
                 }
             }
             else
@@ -272,8 +272,7 @@ namespace com.zenrerio.app.Droid.Interface
 
             }
 
-            bool aa = installApk(updateInfo.AppUpdateFileName);
-            if (aa == false)
+            if (!installApk(updateInfo.AppUpdateFileName))
             {
                 am_下载.OnCancel(null, "打开安装文件失败!");
             }
@@ -297,8 +296,8 @@ namespace com.zenrerio.app.Droid.Interface
         {
             Android.App.Activity activity = MainActivity.PA;
             if (activity == null) return false;
-            Intent intent = new Intent("android.intent.action.VIEW");
-            if ((int)Build.VERSION.SdkInt >= 24) //判读版本是否在7.0以上
+            Intent intent = new Intent(Intent.ActionView);
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.N) //判读版本是否在7.0以上
             {
                 try
                 {
@@ -314,9 +313,8 @@ namespace com.zenrerio.app.Droid.Interface
                     install.SetDataAndType(apkUri, "application/vnd.android.package-archive");
                     activity.StartActivity(install);
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
-                    string a = e.Message;
                     return false;
                 }
 
