@@ -42,6 +42,9 @@ namespace wxapi.Droid
 					this.Finish();
 					break;
 				case BaseResp.ErrCode.ErrAuthDeny:    // 权限错误
+				case BaseResp.ErrCode.ErrCommon:      // 一般错误
+				case BaseResp.ErrCode.ErrSentFailed:  // 发送失败
+				default:
 					Device.BeginInvokeOnMainThread(() => {
 						Toast.MakeText(BaseContext, "支付失败", ToastLength.Short).Show();
 					});
@@ -53,15 +56,6 @@ namespace wxapi.Droid
 						Toast.MakeText(BaseContext, "取消支付", ToastLength.Short).Show();
 					});
 					WxInfo.am_支付结果.OnCancel(null, "取消支付");
-					this.Finish();
-					break;
-				case BaseResp.ErrCode.ErrCommon:      // 一般错误
-				case BaseResp.ErrCode.ErrSentFailed:  // 发送失败
-				default:
-					Device.BeginInvokeOnMainThread(() => {
-						Toast.MakeText(BaseContext, "支付失败", ToastLength.Short).Show();
-					});
-					WxInfo.am_支付结果.OnCancel(null, "支付失败");
 					this.Finish();
 					break;
 			}
